@@ -22,6 +22,18 @@ public class MWPBridgeDLL : IDisposable
 {
     private unsafe CMWPappDLL * m_pMWPappDll;
 
+    // Constructor - Join the callback mechanisms and create the MWP appDLL
+    public unsafe MWPBridgeDLL( CallbackDelegateExternal fpExternal )
+    {
+        // Set up callback
+        m_fpExternal = fpExternal;
+        CallbackDelegateInternal fpInternal = new CallbackDelegateInternal( MWPBridgeDLL.DoCallback );
+        MWPBridgeDLL.gch = GCHandle.Alloc( fpInternal );
+
+        // Create MWP appDLL, handing it the internal callback
+        m_pMWPappDll = CMWPappDLL.Create( Marshal.GetFunctionPointerForDelegate( fpInternal ) );
+    }
+
     unsafe void ReleaseResources()
     {
         // Release callback
