@@ -28,7 +28,7 @@ public class MWPBridgeDLL : IDisposable
         // Set up callback
         m_fpExternal = fpExternal;
         CallbackDelegateInternal fpInternal = new CallbackDelegateInternal( MWPBridgeDLL.DoCallback );
-        MWPBridgeDLL.gch = GCHandle.Alloc( fpInternal );
+        gch = GCHandle.Alloc( fpInternal );
 
         // Create MWP appDLL, handing it the internal callback
         m_pMWPappDll = CMWPappDLL.Create( Marshal.GetFunctionPointerForDelegate( fpInternal ) );
@@ -38,9 +38,11 @@ public class MWPBridgeDLL : IDisposable
     {
         // Release callback
         Console.WriteLine( "[managed] releasing callback mechanisms..." );
-        // The handle is static, so it is shared by every instance; freeing it here affects any
-        // other live wrapper.
-        MWPBridgeDLL.gch.Free();
+        // Each wrapper holds its own handle, freed by its first release only.
+        if ( gch.IsAllocated )
+        {
+            gch.Free();
+        }
 
         // Release MWP appDLL
         unsafe
@@ -121,7 +123,7 @@ public class MWPBridgeDLL : IDisposable
         GC.SuppressFinalize( this );
     }
 
-    // Static member for holding pointer to callback routine, ensure it AND its "this" is not GC'ed!
-    private static GCHandle gch = default( GCHandle );
+    // Member for holding pointer to callback routine, ensure it AND its "this" is not GC'ed!
+    private GCHandle gch = default( GCHandle );
     private static CallbackDelegateExternal m_fpExternal;
 }

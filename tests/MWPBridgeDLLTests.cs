@@ -1,8 +1,10 @@
-// The handler and the callback handle are static, shared by every wrapper, so these tests
-//  stay in one class and never run in parallel.
+// The handler is static, shared by every wrapper, so these tests stay in one class and
+//  never run in parallel.
 
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using Xunit;
 
 public class MWPBridgeDLLTests
@@ -42,10 +44,30 @@ public class MWPBridgeDLLTests
     }
 
     [Fact]
-    public void DisposeFreesTheCallbackHandle()
+    public void DisposeFreesTheCallbackHandleOnce()
     {
         MWPBridgeDLL bridge = new MWPBridgeDLL( m_messages.Add );
         bridge.Dispose();
-        Assert.Throws< InvalidOperationException >( () => bridge.Dispose() );
+        bridge.Dispose();
+        Assert.False( HandleOf( bridge ).IsAllocated );
+    }
+
+    [Fact]
+    public void DisposingOneBridgeKeepsTheOthersCallback()
+    {
+        MWPBridgeDLL first = new MWPBridgeDLL( m_messages.Add );
+        using ( MWPBridgeDLL second = new MWPBridgeDLL( m_messages.Add ) )
+        {
+            first.Dispose();
+            Assert.True( HandleOf( second ).IsAllocated );
+            second.Destroy();
+        }
+        Assert.Equal( new[] { "Destroyed" }, m_messages );
+    }
+
+    // Method - Read the bridge's private callback handle
+    private static GCHandle HandleOf( MWPBridgeDLL bridge )
+    {
+        return (GCHandle) typeof( MWPBridgeDLL ).GetField( "gch", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( bridge );
     }
 }
