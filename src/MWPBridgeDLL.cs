@@ -99,7 +99,7 @@ public class MWPBridgeDLL : IDisposable
 
         // The pointer is read as a null-terminated ANSI string; a null pointer yields a null
         // string, which is then passed on to the handler.
-        pStrString = Marshal.PtrToStringAnsi( ( IntPtr ) ( void * ) pchString );
+        pStrString = Marshal.PtrToStringAnsi( ( IntPtr ) pchString );
 
         // Invoke external callback, passing me the callback type
         m_fpExternal.Invoke( pStrString );
