@@ -50,7 +50,10 @@ public class MWPBridgeDLL : IDisposable
             CMWPappDLL * pCMWPAppDLL = m_pMWPappDll;
             // The argument 1 asks the native deleting destructor to also free the object's memory,
             // not just run its destructor.
-            void * pMem = pCMWPAppDLL != null ? pCMWPAppDLL->DeletingDestructor( 1u ) : null;
+            if ( pCMWPAppDLL != null )
+            {
+                pCMWPAppDLL->DeletingDestructor( 1u );
+            }
         }
         // Clearing the field stops a second release from deleting the same native object twice.
         m_pMWPappDll = null;
