@@ -109,7 +109,7 @@ public class MWPBridgeDLL : IDisposable
     }
 
     // Boilerplate Implementation of Dispose Call
-    protected virtual void Dispose( [MarshalAs( UnmanagedType.U1 )] Boolean disposing )
+    protected virtual void Dispose( Boolean disposing )
     {
         // Release only runs when disposing is true; no finalizer calls this with false, so an
         // undisposed wrapper keeps its native object.
